@@ -1,0 +1,251 @@
+using HtmlAgilityPack;
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+
+namespace DownloadArchivedMags
+{
+    /// <summary>
+    /// Single dispatcher that pulls work from the typed queues and hands it to the thread pool. It
+    /// allows at most ConcurrencyLevel items in flight, using a semaphore that each worker
+    /// releases.
+    /// </summary>
+    class SyncMonitor
+    {
+        const int MaxRetries = 10;
+        const int RetryDelay = 2000;        // number of milliseconds between retries
+
+
+        private readonly int ConcurrencyLevel;
+
+        internal ConcurrentQueue<MagCollection> MagCollectionQueue;
+        internal ConcurrentQueue<MagArticle> MagArticleQueue;
+        internal ConcurrentQueue<MagCollectionPage> MagCollectionPageQueue;
+        internal ConcurrentQueue<MagIssue> MagIssueQueue;
+        internal ConcurrentQueue<MusicTrack> MusicTrackQueue;
+        public SemaphoreSlim SemSlim;
+        public bool bAllDone;
+
+        public SyncMonitor(int ConcurrencyLevel)
+        {
+            this.ConcurrencyLevel = ConcurrencyLevel;
+            this.MagCollectionQueue = new ConcurrentQueue<MagCollection>();
+            this.MagArticleQueue = new ConcurrentQueue<MagArticle>();
+            this.MagIssueQueue = new ConcurrentQueue<MagIssue>();
+            this.MagCollectionPageQueue = new ConcurrentQueue<MagCollectionPage>();
+            this.MusicTrackQueue = new ConcurrentQueue<MusicTrack>();
+            this.SemSlim = new SemaphoreSlim(ConcurrencyLevel, ConcurrencyLevel);
+            // The pool cap affects the whole process and matches the semaphore size.
+            ThreadPool.SetMaxThreads(ConcurrencyLevel, 0);
+            this.bAllDone = false;
+        }
+
+
+        public void Add(object obj)
+        {
+            g.Note($"Adding to queue {obj} -- class {obj.GetType().Name}", g.MsgLevel.Debug);
+
+            switch (obj)
+            {
+                case MagArticle a:
+                    this.MagArticleQueue.Enqueue(a);
+                    break;
+                case MagIssue i:
+                    this.MagIssueQueue.Enqueue(i);
+                    break;
+                case MusicTrack t:
+                    this.MusicTrackQueue.Enqueue(t);
+                    break;
+                case MagCollection c:
+                    this.MagCollectionQueue.Enqueue(c);
+                    break;
+                case MagCollectionPage p:
+                    this.MagCollectionPageQueue.Enqueue(p);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException($"Internal error: Invalid type ({obj.GetType().Name}) passed to SyncMonitor.Add");
+            }
+        }
+
+        public void Release(string msg)
+        {
+            g.Note($"About to SyncMonitor.Release(\"{msg}\", Sem Count = {SemSlim.CurrentCount}", g.MsgLevel.Debug);
+            // Release must come before the completion check, because "all done" means every slot
+            // has been returned.
+            SemSlim.Release();
+            this.CheckForAllDone();
+            g.Note($"Released: SyncMonitor.Release(\"{msg}\", Sem Count = {SemSlim.CurrentCount}", g.MsgLevel.Debug);
+        }
+
+        private void CheckForAllDone()
+        {
+            // bAllDone is set only after the dispatcher has found every queue empty. A full
+            // semaphore after that means no worker is still running.
+            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel)
+            {
+                g.OKWereDone();
+            }
+        }
+
+        public void Run(object NotUsed)
+        {
+            System.Threading.Thread.CurrentThread.Name = "SyncMonitor.Run()";
+            for (; ; )
+            {
+                object WorkItem = GetNextQueueItem();
+                if (WorkItem == null)
+                {
+                    // Waits up to MaxRetries × RetryDelay (10 × 2 s = 20 s) for running workers to
+                    // enqueue more work before deciding the run is over.
+                    for (int Retry = 1; Retry <= MaxRetries; ++Retry)
+                    {
+                        g.Note($"Queue empty -- Retry # {Retry} of {MaxRetries}", g.MsgLevel.DetailedInfo);
+                        if (!AreAllQueuesEmpty())
+                        {
+                            break;
+                        }
+                        Thread.Sleep(RetryDelay);
+                    }
+                    if (AreAllQueuesEmpty())
+                    {
+                        g.Note("All outstanding operations have begun. " +
+                            "Please wait while the active ones finish", g.MsgLevel.Always);
+
+                        this.bAllDone = true;
+                        // Covers the case where every worker had already released before bAllDone
+                        // was set, so no later Release would trigger completion.
+                        CheckForAllDone();
+                        return;
+                    }
+                    else
+                    {
+                        WorkItem = GetNextQueueItem();
+                    }
+                }
+
+                g.Note($"Got WorkItem from queue -- {WorkItem}", g.MsgLevel.Debug);
+                // Blocks here, before queuing, so that no more than ConcurrencyLevel work items
+                // ever run at once.
+                this.SemSlim.Wait();
+                switch (WorkItem)
+                {
+                    case MagCollection c:
+                        // A collection becomes its page 1. Later pages come through the page
+                        // queue.
+                        c.Init();
+                        MagCollectionPage mcp = new MagCollectionPage(c, 1);
+                        ThreadPool.QueueUserWorkItem(GetCollectionPageThread, mcp);
+                        break;
+                    case MagCollectionPage p:
+                        ThreadPool.QueueUserWorkItem(GetCollectionPageThread, p);
+                        break;
+                    case MagIssue i:
+                        ThreadPool.QueueUserWorkItem(GetIssuesThread, i);
+                        break;
+                    case MusicTrack t:
+                        ThreadPool.QueueUserWorkItem(GetMusicTrack, t);
+                        break;
+                    case MagArticle a:
+                        ThreadPool.QueueUserWorkItem(GetArticleThread, a);
+                        break;
+                }
+            }
+        }
+
+        private bool AreAllQueuesEmpty()
+        {
+            if (this.MagCollectionQueue.IsEmpty &&
+                this.MagCollectionPageQueue.IsEmpty &&
+                this.MagIssueQueue.IsEmpty &&
+                this.MagArticleQueue.IsEmpty &&
+                this.MusicTrackQueue.IsEmpty)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Fixed priority order: collections, pages, issues, articles, then tracks. Discovery work
+        /// is drained before downloads.
+        /// </summary>
+        private object GetNextQueueItem()
+        {
+            MagCollection c;
+            if (this.MagCollectionQueue.TryDequeue(out c))
+            {
+                return c;
+            }
+
+            MagCollectionPage p;
+            if (this.MagCollectionPageQueue.TryDequeue(out p))
+            {
+                return p;
+            }
+
+            MagIssue i;
+            if (this.MagIssueQueue.TryDequeue(out i))
+            {
+                return i;
+            }
+
+            MagArticle a;
+            if (this.MagArticleQueue.TryDequeue(out a))
+            {
+                return a;
+            }
+
+            MusicTrack t;
+            if (this.MusicTrackQueue.TryDequeue(out t))
+            {
+                return t;
+            }
+
+            return null;
+        }
+
+        private void GetCollectionPageThread(object WorkItem)
+        {
+            MagCollectionPage p = (MagCollectionPage)WorkItem;
+            if (p.PageNo < 1000002)
+            {
+                p.ScrapePageForIssueUrls();
+            }
+            else
+            {
+                g.Note($"Error -- PageNo > 1", g.MsgLevel.Always);
+            }
+            this.Release($"Finished scraping Collection page {p.PageNo}");
+        }
+
+        private void GetIssuesThread(object WorkItem)
+        {
+            MagIssue i = (MagIssue)WorkItem;
+            Thread.CurrentThread.Priority = ThreadPriority.BelowNormal;
+
+            g.Note($"About to get info for issue {i.Collection.CurrentIssueNumber} of {i.Collection.Issues.Count} -- {WorkItem}",
+                g.MsgLevel.Debug);
+
+            System.Threading.Thread.CurrentThread.Name = i.Collection.MagName + " -- About to get Issues";
+            
+            i.ScrapeIssueForTocArticleUrls();
+            i.ScrapeIssueForIndexArticleUrls();
+            this.Release($"Finished ish.GetIssueArticleUrls - {WorkItem}");
+        }
+
+        private void GetArticleThread(object WorkItem)
+        {
+            // Unlike the other handlers, this one releases no slot itself, so the release has to
+            // happen inside DoDownloadArticle.
+            MagArticle a = (MagArticle)WorkItem;
+            a.DoDownloadArticle();
+        }
+
+        private void GetMusicTrack(object WorkItem)
+        {
+            MusicTrack t = (MusicTrack)WorkItem;
+            System.Threading.Thread.CurrentThread.Name = t.Collection.MagName + " -- downloading track";
+            t.DoDownloadMusicTrack();
+        }
+      }
+}
