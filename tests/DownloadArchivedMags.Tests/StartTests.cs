@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,9 +13,7 @@ namespace DownloadArchivedMags.Tests
         [Fact]
         public void Start_ListsCollectionsAndFormats_AndChecksOnlyPdf()
         {
-            string Dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(Dir);
-            File.WriteAllText(Path.Combine(Dir, "DownloadMags.xml"),
+            string Config =
 @"<ConfigData>
   <TargetDirectory>Mags</TargetDirectory>
   <Mags>
@@ -27,25 +24,16 @@ namespace DownloadArchivedMags.Tests
     <FileFormat><FormatName>PDF</FormatName><Suffix>.pdf</Suffix></FileFormat>
     <FileFormat><FormatName>EPUB</FormatName><Suffix>.epub</Suffix></FileFormat>
   </Formats>
-</ConfigData>");
-            string OldDir = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = Dir;
-            try
+</ConfigData>";
+            TestBed.WithForm(Config, (form, Dir) =>
             {
-                using (var form = new DownloadArchivedMags())
-                {
-                    var Collections = (CheckedListBox)form.Controls.Find("ChkLbCollections", true)[0];
-                    var Formats = (CheckedListBox)form.Controls.Find("ChkLbFormats", true)[0];
+                var Collections = TestBed.Find<CheckedListBox>(form, "ChkLbCollections");
+                var Formats = TestBed.Find<CheckedListBox>(form, "ChkLbFormats");
 
-                    Assert.Equal(new[] { "Byte", "Kilobaud" }, new[] { Collections.Items[0].ToString(), Collections.Items[1].ToString() });
-                    Assert.Equal(new[] { "PDF", "EPUB" }, new[] { Formats.Items[0].ToString(), Formats.Items[1].ToString() });
-                    Assert.Equal("PDF", Assert.Single(Formats.CheckedItems.Cast<object>()).ToString());
-                }
-            }
-            finally
-            {
-                Environment.CurrentDirectory = OldDir;
-            }
+                Assert.Equal(new[] { "Byte", "Kilobaud" }, Collections.Items.Cast<object>().Select(o => o.ToString()));
+                Assert.Equal(new[] { "PDF", "EPUB" }, Formats.Items.Cast<object>().Select(o => o.ToString()));
+                Assert.Equal("PDF", Assert.Single(Formats.CheckedItems.Cast<object>()).ToString());
+            });
         }
     }
 }
