@@ -47,6 +47,7 @@ namespace DownloadArchivedMags
             this.LbMsgs.Size = new System.Drawing.Size(680, 579);
             this.LbMsgs.TabIndex = 0;
             this.LbMsgs.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.LbMsgs_DrawItem);
+            this.LbMsgs.MeasureItem += new System.Windows.Forms.MeasureItemEventHandler(this.LbMsgs_MeasureItem);
             // 
             // BtnGo
             // 

@@ -191,7 +191,7 @@ namespace DownloadArchivedMags
             // On first launch an empty config is written out so the user has a file to edit.
             if (!File.Exists(ParmsFilename))
             {
-                g.Parms = new ConfigData();
+                g.Parms = new ConfigData { TargetDirectory = "", Mags = new List<MagCollection>(), Formats = new List<FileFormat>() };
                 SaveParms();
             }
             else

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 // The program keeps its state in statics, so the tests run one at a time.
@@ -33,6 +34,19 @@ namespace DownloadArchivedMags.Tests
                 Assert.Equal(new[] { "Byte", "Kilobaud" }, Collections.Items.Cast<object>().Select(o => o.ToString()));
                 Assert.Equal(new[] { "PDF", "EPUB" }, Formats.Items.Cast<object>().Select(o => o.ToString()));
                 Assert.Equal("PDF", Assert.Single(Formats.CheckedItems.Cast<object>()).ToString());
+            });
+        }
+
+        [Fact]
+        public void FirstLaunch_WritesAConfigToEdit_AndOpensWithEmptyLists()
+        {
+            TestBed.WithForm(null, (form, Dir) =>
+            {
+                XElement Config = XElement.Load(Path.Combine(Dir, "DownloadMags.xml"));
+
+                Assert.Equal(new[] { "TargetDirectory", "Mags", "Formats" }, Config.Elements().Select(e => e.Name.LocalName));
+                Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbCollections").Items);
+                Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbFormats").Items);
             });
         }
     }
