@@ -53,8 +53,6 @@ namespace DownloadArchivedMags
         /// </summary>
         internal void DoDownloadArticle()
         {
-            Thread.CurrentThread.Name = Collection.MagName + @" -- downloading article, MyThreadID = {art.MyThreadId}";
-
             int index = UrlArticle.LastIndexOf('/');
             string ArticleName = WebUtility.UrlDecode(UrlArticle.Substring(index + 1));
 

@@ -89,7 +89,6 @@ namespace DownloadArchivedMags
 
         public void Run(object NotUsed)
         {
-            System.Threading.Thread.CurrentThread.Name = "SyncMonitor.Run()";
             for (; ; )
             {
                 object WorkItem = GetNextQueueItem();
@@ -226,8 +225,6 @@ namespace DownloadArchivedMags
             g.Note($"About to get info for issue {i.Collection.CurrentIssueNumber} of {i.Collection.Issues.Count} -- {WorkItem}",
                 g.MsgLevel.Debug);
 
-            System.Threading.Thread.CurrentThread.Name = i.Collection.MagName + " -- About to get Issues";
-            
             i.ScrapeIssueForTocArticleUrls();
             i.ScrapeIssueForIndexArticleUrls();
             this.Release($"Finished ish.GetIssueArticleUrls - {WorkItem}");
@@ -244,7 +241,6 @@ namespace DownloadArchivedMags
         private void GetMusicTrack(object WorkItem)
         {
             MusicTrack t = (MusicTrack)WorkItem;
-            System.Threading.Thread.CurrentThread.Name = t.Collection.MagName + " -- downloading track";
             t.DoDownloadMusicTrack();
         }
       }
