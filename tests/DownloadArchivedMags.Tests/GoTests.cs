@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using Xunit;
 
 namespace DownloadArchivedMags.Tests
@@ -54,6 +56,49 @@ namespace DownloadArchivedMags.Tests
                     Assert.Contains(Msgs, m => m.EndsWith(": ******** Done"));
                 });
             }
+        }
+
+        [DllImport("libc")]
+        private static extern int symlink(string Target, string LinkPath);
+
+        [Fact]
+        public void Go_Rules_NextPage_Skipping_Retries_AndNamesThatLeaveTheFolder()
+        {
+            string Data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            for (int i = 1; i <= 76; i++)
+            {
+                string Item = Directory.CreateDirectory(Path.Combine(Data, "many", $"issue-{i:D3}")).FullName;
+                File.WriteAllText(Path.Combine(Item, $"issue-{i:D3}.pdf"), $"{i}");
+            }
+            symlink("nowhere", Path.Combine(Data, "many", "issue-001", "broken.pdf"));
+            File.WriteAllText(Path.Combine(Data, "many", "issue-002", "..%2F..%2Fevil.pdf"), "evil");
+            // Music in a collection of its own: a music link is not counted toward a full page.
+            byte[] Track = new byte[128];
+            Encoding.ASCII.GetBytes("TAG").CopyTo(Track, 0);
+            Encoding.ASCII.GetBytes("Song").CopyTo(Track, 3);
+            Encoding.ASCII.GetBytes("../x").CopyTo(Track, 63);
+            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(Data, "tunes", "bad.shnf")).FullName, "t.mp3"), Track);
+
+            using (new StandIn(Data))
+            {
+                TestBed.WithForm(TestBed.Config(("Many", "many"), ("Tunes", "tunes")), (form, Dir) =>
+                {
+                    var First = TestBed.Go(form, new[] { "Many", "Tunes" }, new[] { "PDF" });
+
+                    Assert.Equal(76, Directory.GetFiles(Path.Combine(Dir, "Mags", "Many"), "issue-*.pdf").Length);
+                    Assert.Contains(First, m => m.EndsWith(": Error: Too many retries -- aborting download of broken.pdf"));
+                    Assert.Contains(First, m => m.Contains(": Error: Target file ") && m.EndsWith("..%2F..%2Fevil.pdf"));
+                    Assert.Contains(First, m => m.Contains(": Album name \"../x\" ") && m.EndsWith(" is not a valid folder name. Skipping..."));
+                    Assert.Equal(new[] { "DownloadMags.xml", "Mags" }, Directory.GetFileSystemEntries(Dir).Select(Path.GetFileName).OrderBy(n => n));
+                    Assert.Equal(new[] { "Many" }, Directory.GetFileSystemEntries(Path.Combine(Dir, "Mags")).Select(Path.GetFileName));
+
+                    var Second = TestBed.Go(form, new[] { "Many", "Tunes" }, new[] { "PDF" });
+
+                    Assert.Equal(76, Second.Count(m => m.Contains(": Skipping issue-")));
+                    Assert.DoesNotContain(Second, m => m.Contains(" downloads for issue-"));
+                });
+            }
+            Directory.Delete(Data, true);
         }
     }
 }

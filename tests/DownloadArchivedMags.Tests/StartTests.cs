@@ -14,19 +14,7 @@ namespace DownloadArchivedMags.Tests
         [Fact]
         public void Start_ListsCollectionsAndFormats_AndChecksOnlyPdf()
         {
-            string Config =
-@"<ConfigData>
-  <TargetDirectory>Mags</TargetDirectory>
-  <Mags>
-    <MagCollection><MagName>Byte</MagName><CollectionUrl>http://archive.org/search.php?query=collection%3Abyte-magazine</CollectionUrl></MagCollection>
-    <MagCollection><MagName>Kilobaud</MagName><CollectionUrl>http://archive.org/search.php?query=collection%3Akilobaud</CollectionUrl></MagCollection>
-  </Mags>
-  <Formats>
-    <FileFormat><FormatName>PDF</FormatName><Suffix>.pdf</Suffix></FileFormat>
-    <FileFormat><FormatName>EPUB</FormatName><Suffix>.epub</Suffix></FileFormat>
-  </Formats>
-</ConfigData>";
-            TestBed.WithForm(Config, (form, Dir) =>
+            TestBed.WithForm(TestBed.Config(("Byte", "byte-magazine"), ("Kilobaud", "kilobaud")), (form, Dir) =>
             {
                 var Collections = TestBed.Find<CheckedListBox>(form, "ChkLbCollections");
                 var Formats = TestBed.Find<CheckedListBox>(form, "ChkLbFormats");

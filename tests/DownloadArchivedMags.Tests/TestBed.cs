@@ -8,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 
 namespace DownloadArchivedMags.Tests
 {
@@ -71,14 +72,34 @@ namespace DownloadArchivedMags.Tests
                 {
                     // FinishEvent is static: a later Go must not reach this form.
                     if (form != null)
+                    {
                         DownloadArchivedMags.FinishEvent -= form.OnFinish;
+                        form.Dispose();
+                    }
                     Environment.CurrentDirectory = OldDir;
+                    Directory.Delete(Dir, true);
                     Done.Set();
                 }
             });
             Done.Wait();
             if (Failure != null)
                 throw new Exception("Test failed on the UI thread", Failure);
+        }
+
+        /// <summary>
+        /// A DownloadMags.xml that downloads into Mags/ from the given archive.org collections, in
+        /// the formats PDF and EPUB.
+        /// </summary>
+        internal static string Config(params (string MagName, string Collection)[] Mags)
+        {
+            return new XElement("ConfigData",
+                new XElement("TargetDirectory", "Mags"),
+                new XElement("Mags", Mags.Select(m => new XElement("MagCollection",
+                    new XElement("MagName", m.MagName),
+                    new XElement("CollectionUrl", "http://archive.org/search.php?query=collection%3A" + m.Collection)))),
+                new XElement("Formats",
+                    new XElement("FileFormat", new XElement("FormatName", "PDF"), new XElement("Suffix", ".pdf")),
+                    new XElement("FileFormat", new XElement("FormatName", "EPUB"), new XElement("Suffix", ".epub")))).ToString();
         }
 
         internal static T Find<T>(Form form, string Name) where T : Control
@@ -92,32 +113,36 @@ namespace DownloadArchivedMags.Tests
         }
 
         /// <summary>
-        /// Checks the named collections and formats, clicks Go once the form is shown and runs
-        /// the message loop until the run is finished. Returns the messages, newest first.
+        /// Checks the named collections and formats, shows the form, clicks Go and runs the
+        /// message loop until the run is finished. Returns the messages, newest first.
         /// </summary>
         internal static List<string> Go(DownloadArchivedMags form, string[] Collections, string[] Formats)
         {
             Check(Find<CheckedListBox>(form, "ChkLbCollections"), Collections);
             Check(Find<CheckedListBox>(form, "ChkLbFormats"), Formats);
 
-            List<string> Result = null;
+            bool Finished = false;
             // Posted, so that the messages that OnFinish posts come out first.
-            DownloadArchivedMags.FinishDelegate Close = () => SynchronizationContext.Current.Post(_ =>
-            {
-                Result = Messages(form);
-                form.Close();
-            }, null);
-            DownloadArchivedMags.FinishEvent += Close;
-            form.Shown += (s, e) => Find<Button>(form, "BtnGo").PerformClick();
+            DownloadArchivedMags.FinishDelegate Stop = () => SynchronizationContext.Current.Post(_ => Finished = true, null);
+            DownloadArchivedMags.FinishEvent += Stop;
             try
             {
-                Application.Run(form);
+                form.Show();
+                Find<Button>(form, "BtnGo").PerformClick();
+                DateTime Deadline = DateTime.Now.AddMinutes(2);
+                while (!Finished)
+                {
+                    if (DateTime.Now > Deadline)
+                        throw new TimeoutException("Go did not finish");
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
             }
             finally
             {
-                DownloadArchivedMags.FinishEvent -= Close;
+                DownloadArchivedMags.FinishEvent -= Stop;
             }
-            return Result;
+            return Messages(form);
         }
 
         private static void Check(CheckedListBox List, string[] Names)
