@@ -33,16 +33,16 @@ def link(href, text):
 class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         url = urlsplit(self.path)
-        parts = url.path.split("/")
+        parts = [unquote(p) for p in url.path.split("/")]
+        folder = item_folder(parts[2]) if len(parts) in (3, 4) else None
         if url.path == "/search.php":
             self.search(parse_qs(url.query))
-        elif len(parts) == 3 and parts[1] == "details" and item_folder(unquote(parts[2])):
-            item = unquote(parts[2])
-            divs = "".join(f'<div class="summary-rite">{link(f"/download/{quote(item)}/{quote(f)}", f)}</div>\n'
-                           for f in sorted(os.listdir(item_folder(item))))
+        elif len(parts) == 3 and parts[1] == "details" and folder:
+            divs = "".join(f'<div class="summary-rite">{link(f"/download/{quote(parts[2])}/{quote(f)}", f)}</div>\n'
+                           for f in sorted(os.listdir(folder)))
             self.send("text/html", f"<html><body><div>\n{divs}</div></body></html>")
-        elif len(parts) == 4 and parts[1] == "download" and item_folder(unquote(parts[2])):
-            self.download(unquote(parts[2]), unquote(parts[3]))
+        elif len(parts) == 4 and parts[1] == "download" and folder:
+            self.download(folder, parts[2], parts[3])
         else:
             self.send_error(404)
 
@@ -55,8 +55,7 @@ class Handler(BaseHTTPRequestHandler):
                        for i in items[(page - 1) * ISSUES_PER_PAGE:page * ISSUES_PER_PAGE])
         self.send("text/html", f"<html><body><div>\n{divs}</div></body></html>")
 
-    def download(self, item, name):
-        folder = item_folder(item)
+    def download(self, folder, item, name):
         files = sorted(os.listdir(folder))
         if name == "":
             links = "\n".join(link(quote(f), f) for f in files)

@@ -64,22 +64,22 @@ namespace DownloadArchivedMags.Tests
         [Fact]
         public void Go_Rules_NextPage_Skipping_Retries_AndNamesThatLeaveTheFolder()
         {
-            string Data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            string RulesData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             for (int i = 1; i <= 76; i++)
             {
-                string Item = Directory.CreateDirectory(Path.Combine(Data, "many", $"issue-{i:D3}")).FullName;
+                string Item = Directory.CreateDirectory(Path.Combine(RulesData, "many", $"issue-{i:D3}")).FullName;
                 File.WriteAllText(Path.Combine(Item, $"issue-{i:D3}.pdf"), $"{i}");
             }
-            symlink("nowhere", Path.Combine(Data, "many", "issue-001", "broken.pdf"));
-            File.WriteAllText(Path.Combine(Data, "many", "issue-002", "..%2F..%2Fevil.pdf"), "evil");
+            symlink("nowhere", Path.Combine(RulesData, "many", "issue-001", "broken.pdf"));
+            File.WriteAllText(Path.Combine(RulesData, "many", "issue-002", "..%2F..%2Fevil.pdf"), "evil");
             // Music in a collection of its own: a music link is not counted toward a full page.
             byte[] Track = new byte[128];
             Encoding.ASCII.GetBytes("TAG").CopyTo(Track, 0);
             Encoding.ASCII.GetBytes("Song").CopyTo(Track, 3);
             Encoding.ASCII.GetBytes("../x").CopyTo(Track, 63);
-            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(Data, "tunes", "bad.shnf")).FullName, "t.mp3"), Track);
+            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(RulesData, "tunes", "bad.shnf")).FullName, "t.mp3"), Track);
 
-            using (new StandIn(Data))
+            using (new StandIn(RulesData))
             {
                 TestBed.WithForm(TestBed.Config(("Many", "many"), ("Tunes", "tunes")), (form, Dir) =>
                 {
@@ -98,7 +98,7 @@ namespace DownloadArchivedMags.Tests
                     Assert.DoesNotContain(Second, m => m.Contains(" downloads for issue-"));
                 });
             }
-            Directory.Delete(Data, true);
+            Directory.Delete(RulesData, true);
         }
     }
 }
