@@ -40,8 +40,6 @@ namespace DownloadArchivedMags
             // back to it.
             sc = SynchronizationContext.Current;
 
-            // LoadParms can return null if the XML fails to load, and the next line would then
-            // throw.
             g.Parms = LoadParms();          // Read local config file
 
             // For name and file length restrictions, strip newline nonsense from initial XML settings
@@ -49,8 +47,6 @@ namespace DownloadArchivedMags
                                           .Replace("\t", "")
                                           .Replace("\x0d", "")
                                           .Replace("\n", "");
-            // Both lists come straight from the config, so a config with no Formats or Mags list
-            // throws here.
             PopulateFileFormats();
             PoplulateColelctions();
             FinishEvent += OnFinish;
@@ -66,6 +62,7 @@ namespace DownloadArchivedMags
             // Handle any extra UI stuff of interest here
 
             DoFinalStuff();
+            BtnGo.Enabled = true;
 
             DateTime now = DateTime.Now;
             
@@ -168,6 +165,8 @@ namespace DownloadArchivedMags
             StartTime = DateTime.Now;
 
             Msg("Hang in there -- the first messages may take several seconds to come out!");
+            // One run at a time: the workers of a run share g.SyncMon until OnFinish.
+            BtnGo.Enabled = false;
             DoTheDownloads();
         }
 
@@ -191,13 +190,14 @@ namespace DownloadArchivedMags
             // On first launch an empty config is written out so the user has a file to edit.
             if (!File.Exists(ParmsFilename))
             {
-                g.Parms = new ConfigData { TargetDirectory = "", Mags = new List<MagCollection>(), Formats = new List<FileFormat>() };
+                g.Parms = new ConfigData();
                 SaveParms();
             }
             else
             {
-                // Read config parameters from XML configuration file
-                g.Parms = GenericSerialization<ConfigData>.Load(ParmsFilename);
+                // Read config parameters from XML configuration file; one that fails to load, once
+                // its error is shown, gives an empty config
+                g.Parms = GenericSerialization<ConfigData>.Load(ParmsFilename) ?? new ConfigData();
             }
 
             return g.Parms;
@@ -216,7 +216,9 @@ namespace DownloadArchivedMags
             foreach (object obj in LbMsgs.Items)
                 sb.AppendLine(obj.ToString());
 
-            Clipboard.SetText(sb.ToString());
+            // SetText refuses an empty string, so an empty list copies nothing
+            if (sb.Length > 0)
+                Clipboard.SetText(sb.ToString());
         }
 
         private void LbMsgs_DrawItem(object sender, DrawItemEventArgs e)

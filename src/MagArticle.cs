@@ -156,9 +156,8 @@ namespace DownloadArchivedMags
                 Txt += $@", Retry #{RetryCount}";
             g.Note(Txt, g.MsgLevel.Info);
 
-            // Decodes again, so an encoded name can change the path; the check below covers that
-            // case.
-            string TargetFileName = WebUtility.UrlDecode(FileName);
+            // ArticleName is decoded already, so a second decode would turn a "+" into a space.
+            string TargetFileName = FileName;
 
             if (!IsInDirectory(Path.GetDirectoryName(FileName), TargetFileName))
             {

@@ -35,9 +35,12 @@ namespace DownloadArchivedMags
                 Collection.Issues = new List<MagIssue>();
 
 
-            // GetDoc returns null after all retries fail, and the next line would then throw.
+            // GetDoc returns null after all retries fail; that page, like one with no div, ends the
+            // chain.
             HtmlDocument doc = g.GetDoc(web, UrlString);
-            HtmlNodeCollection TocNodes = doc.DocumentNode.SelectNodes("//div");
+            HtmlNodeCollection TocNodes = doc?.DocumentNode.SelectNodes("//div");
+            if (TocNodes == null)
+                return;
             // Only div elements with class "C234" are taken as issue entries.
             foreach(HtmlNode node in TocNodes.Where(node => node.GetAttributeValue("class", string.Empty) == "C234"))
             {
@@ -48,8 +51,8 @@ namespace DownloadArchivedMags
                 DoScrape(node);
             }
 
-            // A full page of 75 hints there may be more, so the next page is queued; a short page
-            // ends the chain.
+            // A full page of 75 entries, music and linkless ones included, hints there may be more,
+            // so the next page is queued; a short page ends the chain.
             if(nFoundUrls == IssuesPerCollectionPage)
             {
                 // spawn another one to detect the next IssuesPerPage issues (asynchronously)
@@ -61,6 +64,8 @@ namespace DownloadArchivedMags
         void DoScrape(HtmlNode node)
         {
             // 1/24/2018  23:19 Added logic to handle music pages
+
+            nFoundUrls++;    // bump this pages URL count
 
             HtmlNodeCollection AnchorNodes = node.ChildNodes[1].SelectNodes("a");
 
@@ -94,8 +99,6 @@ namespace DownloadArchivedMags
 
             // And queue up a request to get the file URL of the 1st issue and kick-start the downloading process
             g.SyncMon.Add(newOne);
-
-            nFoundUrls++;    // bump this pages URL count
         }
 
         void DbgHandleMusicPage(string urlIsh)
@@ -104,8 +107,19 @@ namespace DownloadArchivedMags
             string path = urlIsh.Substring(9);
             // Fetches the track playlist and queues one MusicTrack per non-empty line.
             string url = g.UrlDownloadPrefix + $"{path}/{path}_vbr.m3u";
-            PatientWebClient wc = new PatientWebClient();
-            var v = wc.DownloadString(url);
+            string v;
+            try
+            {
+                using (PatientWebClient wc = new PatientWebClient())
+                {
+                    v = wc.DownloadString(url);
+                }
+            }
+            catch (Exception ex)
+            {
+                g.Note($"Error: {ex.Message} -- Can't download playlist {url}", g.MsgLevel.Always);
+                return;
+            }
             string[] strs = v.Split('\n');
             foreach(string filename in strs)
             {

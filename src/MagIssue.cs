@@ -32,9 +32,9 @@ namespace DownloadArchivedMags
             HtmlWeb web = new HtmlWeb();
             HtmlAgilityPack.HtmlDocument doc = g.GetDoc(web, this.TocUrl);
 
-            // SelectNodes returns null when the page has no div at all, which would make the Where
-            // call throw.
-            var rootNodes = doc.DocumentNode.SelectNodes("//div").Where(node => (node.GetAttributeValue("class", string.Empty) == "summary-rite"));
+            // A page that failed to download, or has no div at all, gives no nodes.
+            var rootNodes = doc?.DocumentNode.SelectNodes("//div")?.Where(node => (node.GetAttributeValue("class", string.Empty) == "summary-rite"))
+                            ?? Enumerable.Empty<HtmlAgilityPack.HtmlNode>();
             foreach (HtmlAgilityPack.HtmlNode root in rootNodes)
             {
                 HtmlAgilityPack.HtmlNodeCollection anchorNodes = root.SelectNodes("a");
@@ -74,9 +74,8 @@ namespace DownloadArchivedMags
             {
                 return; // No index for this issue.
             }
-            // A pre block with no links makes SelectNodes return null, and the loop would then
-            // throw.
-            foreach (HtmlAgilityPack.HtmlNode anchorNode in rootNode.SelectNodes("a"))
+            // A pre block with no links gives an empty collection.
+            foreach (HtmlAgilityPack.HtmlNode anchorNode in rootNode.SelectNodes("a") ?? new HtmlNodeCollection(rootNode))
             {
                 if (anchorNode.InnerText == "../")
                 {

@@ -24,7 +24,8 @@ namespace DownloadArchivedMags
         internal ConcurrentQueue<MagIssue> MagIssueQueue;
         internal ConcurrentQueue<MusicTrack> MusicTrackQueue;
         public SemaphoreSlim SemSlim;
-        public bool bAllDone;
+        public volatile bool bAllDone;
+        private int DoneReported;
 
         public SyncMonitor(int ConcurrencyLevel)
         {
@@ -80,8 +81,9 @@ namespace DownloadArchivedMags
         private void CheckForAllDone()
         {
             // bAllDone is set only after the dispatcher has found every queue empty. A full
-            // semaphore after that means no worker is still running.
-            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel)
+            // semaphore after that means no worker is still running. The dispatcher and the last
+            // worker can both see that, so only the first reports it.
+            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel && Interlocked.Exchange(ref DoneReported, 1) == 0)
             {
                 g.OKWereDone();
             }
@@ -95,7 +97,7 @@ namespace DownloadArchivedMags
                 if (WorkItem == null)
                 {
                     // Waits up to MaxRetries × RetryDelay (10 × 2 s = 20 s) for running workers to
-                    // enqueue more work before deciding the run is over.
+                    // enqueue more work; the run is over only once no worker is running either.
                     for (int Retry = 1; Retry <= MaxRetries; ++Retry)
                     {
                         g.Note($"Queue empty -- Retry # {Retry} of {MaxRetries}", g.MsgLevel.DetailedInfo);
@@ -105,7 +107,7 @@ namespace DownloadArchivedMags
                         }
                         Thread.Sleep(RetryDelay);
                     }
-                    if (AreAllQueuesEmpty())
+                    if (SemSlim.CurrentCount == ConcurrencyLevel && AreAllQueuesEmpty())
                     {
                         g.Note("All outstanding operations have begun. " +
                             "Please wait while the active ones finish", g.MsgLevel.Always);
@@ -119,6 +121,8 @@ namespace DownloadArchivedMags
                     else
                     {
                         WorkItem = GetNextQueueItem();
+                        if (WorkItem == null)
+                            continue;   // Workers are still running
                     }
                 }
 
@@ -233,9 +237,17 @@ namespace DownloadArchivedMags
         private void GetArticleThread(object WorkItem)
         {
             // Unlike the other handlers, this one releases no slot itself, so the release has to
-            // happen inside DoDownloadArticle.
+            // happen inside DoDownloadArticle, or here when it throws before its download starts.
             MagArticle a = (MagArticle)WorkItem;
-            a.DoDownloadArticle();
+            try
+            {
+                a.DoDownloadArticle();
+            }
+            catch (Exception ex)
+            {
+                g.Note($"Error: {ex.Message} -- Can't download article {a.UrlArticle} for {a.Collection.MagName}", g.MsgLevel.Always);
+                this.Release($"Finished failing {WorkItem}");
+            }
         }
 
         private void GetMusicTrack(object WorkItem)

@@ -2,6 +2,9 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using Xunit;
 
 namespace DownloadArchivedMags.Tests
@@ -62,7 +65,7 @@ namespace DownloadArchivedMags.Tests
         private static extern int symlink(string Target, string LinkPath);
 
         [Fact]
-        public void Go_Rules_NextPage_Skipping_Retries_AndNamesThatLeaveTheFolder()
+        public void Go_Rules_NextPage_Skipping_Retries_BadNamesAndPages_AndASlowServer()
         {
             string RulesData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             for (int i = 1; i <= 76; i++)
@@ -72,27 +75,45 @@ namespace DownloadArchivedMags.Tests
             }
             symlink("nowhere", Path.Combine(RulesData, "many", "issue-001", "broken.pdf"));
             File.WriteAllText(Path.Combine(RulesData, "many", "issue-002", "..%2F..%2Fevil.pdf"), "evil");
-            // Music in a collection of its own: a music link is not counted toward a full page.
+            File.WriteAllText(Path.Combine(RulesData, "many", "issue-003", "notes+index.pdf"), "notes");
+            // Music on the full first page counts toward it, as every entry does. gone.shnf has no
+            // playlist, lost-issue no pages, and report-1999-01's year folder is a file.
             byte[] Track = new byte[128];
             Encoding.ASCII.GetBytes("TAG").CopyTo(Track, 0);
             Encoding.ASCII.GetBytes("Song").CopyTo(Track, 3);
             Encoding.ASCII.GetBytes("../x").CopyTo(Track, 63);
-            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(RulesData, "tunes", "bad.shnf")).FullName, "t.mp3"), Track);
+            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(RulesData, "many", "bad.shnf")).FullName, "t.mp3"), Track);
+            File.WriteAllText(Path.Combine(RulesData, "many", "gone.shnf"), "");
+            File.WriteAllText(Path.Combine(RulesData, "many", "lost-issue"), "");
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(RulesData, "many", "report-1999-01")).FullName, "report.pdf"), "report");
+            // A mistyped collection URL, whose search page is a 404 page.
+            string Config = TestBed.Config(("Many", "many"), ("Gone", "gone")).Replace("search.php?query=collection%3Agone", "serch.php?query=collection%3Agone");
 
-            using (new StandIn(RulesData))
+            using (StandIn Server = new StandIn(RulesData))
             {
-                TestBed.WithForm(TestBed.Config(("Many", "many"), ("Tunes", "tunes")), (form, Dir) =>
+                TestBed.WithForm(Config, (form, Dir) =>
                 {
-                    var First = TestBed.Go(form, new[] { "Many", "Tunes" }, new[] { "PDF" });
+                    string Many = Directory.CreateDirectory(Path.Combine(Dir, "Mags", "Many")).FullName;
+                    File.WriteAllText(Path.Combine(Many, "1999"), "");
+                    // The stand-in answers nothing for longer than Go waits on empty queues, and Go
+                    // is clicked again meanwhile.
+                    Server.Stall(25000);
+                    SynchronizationContext Ui = SynchronizationContext.Current;
+                    Task.Delay(5000).ContinueWith(t => Ui.Post(_ => TestBed.Find<Button>(form, "BtnGo").PerformClick(), null));
+                    var First = TestBed.Go(form, new[] { "Many", "Gone" }, new[] { "PDF" });
 
-                    Assert.Equal(76, Directory.GetFiles(Path.Combine(Dir, "Mags", "Many"), "issue-*.pdf").Length);
+                    Assert.Equal(76, Directory.GetFiles(Many, "issue-*.pdf").Length);
+                    Assert.Equal("notes", File.ReadAllText(Path.Combine(Many, "notes+index.pdf")));
+                    Assert.Equal("evil", File.ReadAllText(Path.Combine(Many, "..%2F..%2Fevil.pdf")));
                     Assert.Contains(First, m => m.EndsWith(": Error: Too many retries -- aborting download of broken.pdf"));
-                    Assert.Contains(First, m => m.Contains(": Error: Target file ") && m.EndsWith("..%2F..%2Fevil.pdf"));
                     Assert.Contains(First, m => m.Contains(": Album name \"../x\" ") && m.EndsWith(" is not a valid folder name. Skipping..."));
+                    Assert.Contains(First, m => m.Contains(" -- Can't download playlist http://archive.org/download/gone.shnf/gone.shnf_vbr.m3u"));
+                    Assert.Contains(First, m => m.EndsWith(": Note: No articles found for lost-issue"));
+                    Assert.Contains(First, m => m.Contains(" -- Can't download article http://archive.org/download/report-1999-01/report.pdf"));
                     Assert.Equal(new[] { "DownloadMags.xml", "Mags" }, Directory.GetFileSystemEntries(Dir).Select(Path.GetFileName).OrderBy(n => n));
                     Assert.Equal(new[] { "Many" }, Directory.GetFileSystemEntries(Path.Combine(Dir, "Mags")).Select(Path.GetFileName));
 
-                    var Second = TestBed.Go(form, new[] { "Many", "Tunes" }, new[] { "PDF" });
+                    var Second = TestBed.Go(form, new[] { "Many", "Gone" }, new[] { "PDF" });
 
                     Assert.Equal(76, Second.Count(m => m.Contains(": Skipping issue-")));
                     Assert.DoesNotContain(Second, m => m.Contains(" downloads for issue-"));

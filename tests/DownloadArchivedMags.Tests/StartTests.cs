@@ -26,13 +26,18 @@ namespace DownloadArchivedMags.Tests
         }
 
         [Fact]
-        public void FirstLaunch_WritesAConfigToEdit_AndOpensWithEmptyLists()
+        public void FirstLaunch_WritesAConfigToEdit_AndAConfigWithoutItsElementsOpensAsEmpty()
         {
             TestBed.WithForm(null, (form, Dir) =>
             {
                 XElement Config = XElement.Load(Path.Combine(Dir, "DownloadMags.xml"));
 
                 Assert.Equal(new[] { "TargetDirectory", "Mags", "Formats" }, Config.Elements().Select(e => e.Name.LocalName));
+                Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbCollections").Items);
+                Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbFormats").Items);
+            });
+            TestBed.WithForm("<ConfigData />", (form, Dir) =>
+            {
                 Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbCollections").Items);
                 Assert.Empty(TestBed.Find<CheckedListBox>(form, "ChkLbFormats").Items);
             });

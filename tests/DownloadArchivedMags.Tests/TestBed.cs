@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Linq;
 
@@ -186,6 +187,16 @@ namespace DownloadArchivedMags.Tests
             Server.StandardOutput.ReadLine();
 
             WebRequest.DefaultWebProxy = new WebProxy($"http://127.0.0.1:{Port}");
+        }
+
+        /// <summary>
+        /// Stops the stand-in for the given time, as a server that is slow to answer: requests
+        /// wait meanwhile.
+        /// </summary>
+        internal void Stall(int Milliseconds)
+        {
+            Process.Start("kill", $"-STOP {Server.Id}").WaitForExit();
+            Task.Delay(Milliseconds).ContinueWith(t => Process.Start("kill", $"-CONT {Server.Id}").WaitForExit());
         }
 
         public void Dispose()
