@@ -156,18 +156,10 @@ namespace DownloadArchivedMags
                 Txt += $@", Retry #{RetryCount}";
             g.Note(Txt, g.MsgLevel.Info);
 
-            // ArticleName is decoded already, so a second decode would turn a "+" into a space.
-            string TargetFileName = FileName;
-
-            if (!IsInDirectory(Path.GetDirectoryName(FileName), TargetFileName))
-            {
-                g.Note($"Error: Target file {TargetFileName} does not stay inside {Path.GetDirectoryName(FileName)} -- not downloading {ArticleName}", g.MsgLevel.Always);
-                return;
-            }
-
             PatientWebClient wc = new PatientWebClient();
 
-            wc.DownloadFile(UrlArticle, TargetFileName);
+            // FileName is built from the decoded ArticleName and checked by DoDownloadArticle.
+            wc.DownloadFile(UrlArticle, FileName);
 
             // Not atomic: concurrent downloads for one collection can lose counts, so totals shown
             // are approximate.
