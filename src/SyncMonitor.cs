@@ -24,8 +24,7 @@ namespace DownloadArchivedMags
         internal ConcurrentQueue<MagIssue> MagIssueQueue;
         internal ConcurrentQueue<MusicTrack> MusicTrackQueue;
         public SemaphoreSlim SemSlim;
-        public volatile bool bAllDone;
-        private int DoneReported;
+        public bool bAllDone;
 
         public SyncMonitor(int ConcurrencyLevel)
         {
@@ -71,19 +70,16 @@ namespace DownloadArchivedMags
         public void Release(string msg)
         {
             g.Note($"About to SyncMonitor.Release(\"{msg}\", Sem Count = {SemSlim.CurrentCount}", g.MsgLevel.Debug);
-            // Release must come before the completion check, because "all done" means every slot
-            // has been returned.
+            // The dispatcher, not the worker, sees that every slot is back and reports the run done.
             SemSlim.Release();
-            this.CheckForAllDone();
             g.Note($"Released: SyncMonitor.Release(\"{msg}\", Sem Count = {SemSlim.CurrentCount}", g.MsgLevel.Debug);
         }
 
         private void CheckForAllDone()
         {
             // bAllDone is set only after the dispatcher has found every queue empty. A full
-            // semaphore after that means no worker is still running. The dispatcher and the last
-            // worker can both see that, so only the first reports it.
-            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel && Interlocked.Exchange(ref DoneReported, 1) == 0)
+            // semaphore after that means no worker is still running.
+            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel)
             {
                 g.OKWereDone();
             }
@@ -113,8 +109,7 @@ namespace DownloadArchivedMags
                             "Please wait while the active ones finish", g.MsgLevel.Always);
 
                         this.bAllDone = true;
-                        // Covers the case where every worker had already released before bAllDone
-                        // was set, so no later Release would trigger completion.
+                        // Every worker has released by now, so this is the one completion report.
                         CheckForAllDone();
                         return;
                     }
