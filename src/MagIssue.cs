@@ -40,7 +40,7 @@ namespace DownloadArchivedMags
                 HtmlAgilityPack.HtmlNodeCollection anchorNodes = root.SelectNodes("a");
                 if (anchorNodes != null)
                 {
-                    this.ProcessTocLink(anchorNodes, "http://archive.org/download/");
+                    this.ProcessTocLink(anchorNodes, g.UrlDownloadPrefix);
                 }
             }
 
@@ -48,7 +48,7 @@ namespace DownloadArchivedMags
             // the next line is not atomic with it, so a progress line may be skipped or repeated.
             Interlocked.Increment(ref this.Collection.CurrentIssueNumber);
 
-            if (this.Collection.CurrentIssueNumber % 10 == 0)
+            if (this.Collection.CurrentIssueNumber % g.GotEvery_n_Issues == 0)
             {
                 g.Note($"Got issue info for first {this.Collection.CurrentIssueNumber} issues of {this.Collection.Issues.Count} for {this.Collection.MagName}",
                        g.MsgLevel.Always);
@@ -61,7 +61,7 @@ namespace DownloadArchivedMags
             // Assumes TocUrl starts with the details prefix. The rest of the URL becomes the item
             // id in the download listing, e.g. ".../details/foo" becomes ".../download/foo/".
             int PrefixLen = "http://archive.org/details/".Length;
-            string UrlPrefix = "http://archive.org/download/" + this.TocUrl.Substring(PrefixLen) + "/";
+            string UrlPrefix = g.UrlDownloadPrefix + this.TocUrl.Substring(PrefixLen) + "/";
             HtmlAgilityPack.HtmlDocument doc = g.GetDoc(web, UrlPrefix);
 
             if(doc == null)

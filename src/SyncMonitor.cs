@@ -205,7 +205,7 @@ namespace DownloadArchivedMags
         private void GetCollectionPageThread(object WorkItem)
         {
             MagCollectionPage p = (MagCollectionPage)WorkItem;
-            if (p.PageNo < 1000002)
+            if (p.PageNo < g.DbgMaxCollectionPages)
             {
                 p.ScrapePageForIssueUrls();
             }
