@@ -64,9 +64,7 @@ namespace DownloadArchivedMags
             DoFinalStuff();
             BtnGo.Enabled = true;
 
-            DateTime now = DateTime.Now;
-            
-            g.Note($"Elapsed time = {now - StartTime}", g.MsgLevel.Always);
+            g.Note($"Elapsed time = {DateTime.Now - StartTime}", g.MsgLevel.Always);
             Msg(" ");
             Msg(@"******** Done");
             Msg(" ");
@@ -126,7 +124,7 @@ namespace DownloadArchivedMags
 
             // Newest message goes on top; the "[n]   time: " prefix is what LbMsgs_DrawItem splits
             // on ": " to find the colour key.
-            LbMsgs.Items.Insert(0, s = $"[{++MsgNo}]   {qq}: {s}");
+            LbMsgs.Items.Insert(0, $"[{++MsgNo}]   {qq}: {s}");
         }
 
         // BTnGo Click starter stuff, mostly moved to methods.

@@ -147,10 +147,8 @@ namespace DownloadArchivedMags
         private static string IsOneOfOurFileFormats(string Url)
         {
             string Suffix = (from fmt in g.RequestedFormats
-                             select new {fmt, fmt.Suffix}
-                             into fmtsuffix
-                             where Url.EndsWith(fmtsuffix.Suffix)
-                             select fmtsuffix.Suffix).FirstOrDefault();
+                             where Url.EndsWith(fmt.Suffix)
+                             select fmt.Suffix).FirstOrDefault();
             if (Suffix == null)
             {
                 return null; // Nope, not one of out suffixes

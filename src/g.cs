@@ -44,9 +44,7 @@ namespace DownloadArchivedMags
                 {
                     if (i > 0)
                         Note($"Retry #{i} for {UrlPrefix}", g.MsgLevel.Always);
-                    HtmlDocument doc = web.Load(UrlPrefix);
-
-                    return doc;
+                    return web.Load(UrlPrefix);
                 }
                 catch (Exception ex)
                 {
