@@ -48,7 +48,7 @@ namespace DownloadArchivedMags
                                           .Replace("\x0d", "")
                                           .Replace("\n", "");
             PopulateFileFormats();
-            PoplulateColelctions();
+            PopulateCollections();
             FinishEvent += OnFinish;
         }
         #endregion 
@@ -101,7 +101,7 @@ namespace DownloadArchivedMags
                 if (ff.Suffix == @".pdf") ChkLbFormats.SetItemChecked(i, true);
             }
         }
-        private void PoplulateColelctions()
+        private void PopulateCollections()
         {
             foreach (MagCollection mc in g.Parms.Mags)
             {
@@ -120,11 +120,11 @@ namespace DownloadArchivedMags
             String s = obj as string;
 
             // Elapsed time since Go, e.g. 83.5 seconds shows as 00:01:23.500.
-            string qq = (DateTime.Now - StartTime).ToString(@"hh\:mm\:ss\.fff");
+            string ElapsedTime = (DateTime.Now - StartTime).ToString(@"hh\:mm\:ss\.fff");
 
             // Newest message goes on top; the "[n]   time: " prefix is what LbMsgs_DrawItem splits
             // on ": " to find the colour key.
-            LbMsgs.Items.Insert(0, $"[{++MsgNo}]   {qq}: {s}");
+            LbMsgs.Items.Insert(0, $"[{++MsgNo}]   {ElapsedTime}: {s}");
         }
 
         // BTnGo Click starter stuff, mostly moved to methods.

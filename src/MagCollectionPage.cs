@@ -84,7 +84,7 @@ namespace DownloadArchivedMags
             if (UrlIsh.EndsWith(".shnf"))
             {
                 // This issue is a music page, so download MP3s to local enclosing folder
-                DbgHandleMusicPage(UrlIsh);
+                HandleMusicPage(UrlIsh);
                 return;
             }
 
@@ -101,7 +101,7 @@ namespace DownloadArchivedMags
             g.SyncMon.Add(newOne);
         }
 
-        void DbgHandleMusicPage(string urlIsh)
+        void HandleMusicPage(string urlIsh)
         {
             // RUDIMENTARY for now
             string path = urlIsh.Substring(9);
