@@ -24,7 +24,6 @@ namespace DownloadArchivedMags
         internal ConcurrentQueue<MagIssue> MagIssueQueue;
         internal ConcurrentQueue<MusicTrack> MusicTrackQueue;
         public SemaphoreSlim SemSlim;
-        public bool bAllDone;
 
         public SyncMonitor(int ConcurrencyLevel)
         {
@@ -37,7 +36,6 @@ namespace DownloadArchivedMags
             this.SemSlim = new SemaphoreSlim(ConcurrencyLevel, ConcurrencyLevel);
             // The pool cap affects the whole process and matches the semaphore size.
             ThreadPool.SetMaxThreads(ConcurrencyLevel, 0);
-            this.bAllDone = false;
         }
 
 
@@ -75,16 +73,6 @@ namespace DownloadArchivedMags
             g.Note($"Released: SyncMonitor.Release(\"{msg}\", Sem Count = {SemSlim.CurrentCount}", g.MsgLevel.Debug);
         }
 
-        private void CheckForAllDone()
-        {
-            // bAllDone is set only after the dispatcher has found every queue empty. A full
-            // semaphore after that means no worker is still running.
-            if (bAllDone && SemSlim.CurrentCount == ConcurrencyLevel)
-            {
-                g.OKWereDone();
-            }
-        }
-
         public void Run(object NotUsed)
         {
             for (; ; )
@@ -108,9 +96,8 @@ namespace DownloadArchivedMags
                         g.Note("All outstanding operations have begun. " +
                             "Please wait while the active ones finish", g.MsgLevel.Always);
 
-                        this.bAllDone = true;
                         // Every worker has released by now, so this is the one completion report.
-                        CheckForAllDone();
+                        g.OKWereDone();
                         return;
                     }
                     else
